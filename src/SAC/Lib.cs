@@ -140,7 +140,7 @@ namespace SAC
                 if (!b1)
                     PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.aup('-',Program.WW));
                 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|LibBack"));
-                up.LineIndex+=(!b1 ? 3 : 2);
+                up.LineIndex+=(!b1 ? 2 : 1);
                 b1=false;
             }
 
@@ -201,7 +201,7 @@ namespace SAC
         {
             InitializeLists();
 			path = dir;            name = (Path.GetFileName(dir));            this.root = root;            foreach (string s in Directory.EnumerateDirectories(dir))
-                if (File.Exists(s + @"\Main.sac"))
+                if (File.Exists(Path.Combine(s,"main.sac")))
                     Scripts.Add(new ScriptFile(s));
                 else
                     SubLibs.Add(new Lib(s, this));

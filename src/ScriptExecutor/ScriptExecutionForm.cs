@@ -121,12 +121,12 @@ controller.Form=this;
             // Text after '#' in the entry point is dropped so the title shows only the file path.
             Text=Path.GetFullPath(entry_point.Split('#')[0]);
             // Paths under a lib folder are shown from "lib" onward, for example
-            // C:\x\lib\a\main.sac becomes "SAC: lib\a\main.sac"; other paths show only the file
-            // name.
-            if (Text.ToLower().Contains(@"\lib\"))
-                Text="SAC: "+string.Join(@"\",Text.Split('\\').SkipWhile(a=>a.ToLower()!=("lib")));
+            // C:\x\lib\a\main.sac becomes "SAC: lib\a\main.sac" (with the platform's separator);
+            // other paths show only the file name.
+            if (Text.ToLower().Contains(Path.DirectorySeparatorChar+"lib"+Path.DirectorySeparatorChar))
+                Text="SAC: "+string.Join(Path.DirectorySeparatorChar.ToString(),Text.Split(Path.DirectorySeparatorChar).SkipWhile(a=>a.ToLower()!=("lib")));
             else
-                Text="SAC: "+Text.Split('\\').Last();
+                Text="SAC: "+Text.Split(Path.DirectorySeparatorChar).Last();
             pause_thr=new Thread(controller.RunPauseWatcher);
             // Handlers are attached before the threads start so no output or stop request from the
             // script is missed.
