@@ -139,7 +139,8 @@ namespace ScriptExecutor
                     keys.UnionWith(pressed);
                     n_pause_keys.Clear();
                     n_pause_keys.AddRange(PABCSystem_implementation______.PABCSystem_implementation______.Sorted(keys));
-                    UpdateKeyList();
+                    // The list is a control of the UI thread, so it is refreshed there.
+                    KeyList.Invoke(UpdateKeyList);
                     PABCSystem.PABCSystem.Sleep(10);
                     pressed=pressed_key.ToList();
                 }
