@@ -95,10 +95,6 @@ namespace StmParser
             for (int i=0;i<lines.Length;i++)
             {
                 var line=lines[i].Trim();
-                var where=file+":"+(i+1);
-                int sp=line.IndexOf(' ');
-                var s=new Statement() { Kind=(sp<0 ? line : line.Substring(0,sp)).ToLower(), Arg=sp<0 ? "" : line.Substring(sp+1).Trim() };
-                int ms;
                 if (line=="")
                     continue;
                 if (line.StartsWith("#"))
@@ -106,6 +102,10 @@ namespace StmParser
                     labels[file+line]=Stms.Count;
                     continue;
                 }
+                var where=file+":"+(i+1);
+                int sp=line.IndexOf(' ');
+                var s=new Statement() { Kind=(sp<0 ? line : line.Substring(0,sp)).ToLower(), Arg=sp<0 ? "" : line.Substring(sp+1).Trim() };
+                int ms;
                 if (s.Kind=="jump")
                     jumps.Add(Tuple.Create(s,where));
                 else if (s.Kind=="sleep" && !int.TryParse(s.Arg,out ms))
