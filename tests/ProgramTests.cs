@@ -11,14 +11,13 @@ public class ProgramTests
 {
     static Process Start(string file, string args, string dir)
     {
-        var p=Process.Start(new ProcessStartInfo(file,args)
+        return Process.Start(new ProcessStartInfo(file,args)
         {
             WorkingDirectory=dir,
             UseShellExecute=false,
             RedirectStandardInput=true,
             RedirectStandardOutput=true,
         });
-        return p;
     }
 
     static Process Sac(string dir, string args)

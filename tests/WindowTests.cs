@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using MiscData;
@@ -25,8 +24,7 @@ public class WindowTests : IDisposable
         c.Form.Invoke(new Action(c.Form.Close));
     }
 
-
-    PauseKeyController Open(string script)
+    void Open(string script)
     {
         var file=Path.Combine(Path.GetTempPath(),Guid.NewGuid()+".sac");
         File.WriteAllText(file,script);
@@ -58,7 +56,6 @@ public class WindowTests : IDisposable
         shown.WaitOne();
         // The script thread first suspends itself; until then nothing may resume it.
         Until(() => c.Form.ScriptThread.ThreadState.HasFlag(System.Threading.ThreadState.Suspended));
-        return c;
     }
 
     static void Until(Func<bool> done)
@@ -79,7 +76,7 @@ public class WindowTests : IDisposable
         Thread.Sleep(100);
     }
 
-    static void Tick(PauseKeyController c, bool on)
+    void Tick(bool on)
     {
         c.Running.Invoke(new Action(() => { c.Running.Checked=on; c.RunningClick(null,null); }));
     }
@@ -87,7 +84,7 @@ public class WindowTests : IDisposable
     /// <summary>
     /// True when the script adds no output for a while, after a line it may have been writing.
     /// </summary>
-    static bool Paused(PauseKeyController c)
+    bool Paused()
     {
         Thread.Sleep(100);
         var before=c.Output.Text;
@@ -98,37 +95,37 @@ public class WindowTests : IDisposable
     [Fact]
     public void OutputLinesAppearInOrder()
     {
-        var c=Open("Output one\nOutput two");
-        Tick(c,true);
+        Open("Output one\nOutput two");
+        Tick(true);
         Until(() => c.Output.Text=="one\ntwo\n");
     }
 
     [Fact]
     public void KeyCombinationResumesAndPauses()
     {
-        var c=Open(Loop);
-        Assert.True(Paused(c));
+        Open(Loop);
+        Assert.True(Paused());
         Press(192);
         Until(() => c.Running.Checked && c.Output.Text.Length>10);
         Press(192);
         Until(() => !c.Running.Checked);
-        Assert.True(Paused(c));
+        Assert.True(Paused());
     }
 
     [Fact]
     public void RunningBoxResumesAndPauses()
     {
-        var c=Open(Loop);
-        Tick(c,true);
+        Open(Loop);
+        Tick(true);
         Until(() => c.Output.Text.Length>10);
-        Tick(c,false);
-        Assert.True(Paused(c));
+        Tick(false);
+        Assert.True(Paused());
     }
 
     [Fact]
     public void SetKeyRecordsTheKeysHeldTogether()
     {
-        var c=Open("Output x");
+        Open("Output x");
         c.SetKeyClick(null,null);
         Until(() => !c.SetKey.Enabled);
         Thread.Sleep(200);
@@ -148,10 +145,10 @@ public class WindowTests : IDisposable
     [Fact]
     public void SuspPausesUntilResumed()
     {
-        var c=Open("Output a\nSusp\nOutput b");
-        Tick(c,true);
+        Open("Output a\nSusp\nOutput b");
+        Tick(true);
         Until(() => c.Output.Text=="a\n" && !c.Running.Checked);
-        Assert.True(Paused(c));
+        Assert.True(Paused());
         Press(192);
         Until(() => c.Output.Text=="a\nb\n");
     }
