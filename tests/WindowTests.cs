@@ -29,6 +29,8 @@ public class WindowTests : IDisposable
         var file=Path.Combine(Path.GetTempPath(),Guid.NewGuid()+".sac");
         File.WriteAllText(file,script);
         c=new PauseKeyController();
+        // As under a debugger on Windows: a control changed off its own thread throws.
+        Control.CheckForIllegalCrossThreadCalls=true;
         var shown=new ManualResetEvent(false);
         var ui=new Thread(() =>
         {

@@ -116,10 +116,13 @@ namespace ScriptExecutor
             if (SetKey.Enabled)
             lock ( n_pause_keys)
             {
+                // The controls belong to the UI thread, so they are changed there.
+                SetKey.Invoke((MethodInvoker)delegate {
                 SetKey.Enabled=false;
                 Running.Enabled=false;
                 Running.AutoCheck=false;
                 KeyList.Focus();
+                });
                 // The watcher is suspended so keys pressed while recording do not toggle the
                 // script.
                 Form.pause_thr.Suspend();
@@ -145,9 +148,11 @@ namespace ScriptExecutor
                     pressed=pressed_key.ToList();
                 }
                 Form.pause_thr.Resume();
+                SetKey.Invoke((MethodInvoker)delegate {
                 Running.AutoCheck=true;
                 SetKey.Enabled=true;
                 Running.Enabled=true;   
+                });
             }});
             setKeyThread.Start();
         }
