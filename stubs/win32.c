@@ -26,8 +26,8 @@ static int down(const char *map, KeySym s)
     return c && (map[c >> 3] >> (c & 7) & 1);
 }
 
-/* 0x80 while the key is down, else 0. */
-unsigned char GetKeyState(unsigned char vk)
+/* The high-order bit (0x8000) is set while the key is down, else 0. */
+short GetKeyState(unsigned char vk)
 {
     KeySym a = 0, b = 0;
     char map[32];
@@ -50,7 +50,7 @@ unsigned char GetKeyState(unsigned char vk)
     if (dpy && XQueryKeymap(dpy, map))
         r = down(map, a) || down(map, b);
     pthread_mutex_unlock(&lock);
-    return r ? 0x80 : 0;
+    return r ? (short)0x8000 : 0;
 }
 
 void FreeConsole(void)

@@ -15,7 +15,7 @@ using Xunit;
 public class WindowTests : IDisposable
 {
     const string Loop="#l\nOutput x\nSleep 10\nJump #l";
-    byte[] held=new byte[256];
+    short[] held=new short[256];
     PauseKeyController c;
 
     // One window at a time: the next test's window gets the display to itself.
@@ -71,7 +71,7 @@ public class WindowTests : IDisposable
     void Press(params byte[] keys)
     {
         foreach (var k in keys)
-            held[k]=0x80;
+            held[k]=short.MinValue;
         Thread.Sleep(100);
         foreach (var k in keys)
             held[k]=0;
@@ -131,7 +131,7 @@ public class WindowTests : IDisposable
         c.SetKeyClick(null,null);
         Until(() => !c.SetKey.Enabled);
         Thread.Sleep(200);
-        held[17]=held[81]=0x80;
+        held[17]=held[81]=short.MinValue;
         Until(() => c.n_pause_keys.Count==2);
         held[17]=held[81]=0;
         Until(() => c.SetKey.Enabled);

@@ -3,7 +3,7 @@ namespace ScriptExecutor
     /// <summary>
     /// Reads a virtual key's state; the high-order bit is set while the key is down.
     /// </summary>
-    public delegate byte KeyStateGetter(byte key);
+    public delegate short KeyStateGetter(byte key);
     public delegate void KeyListRefresher();
     public delegate void CheckRunningAction();
     public delegate void UncheckRunningAction();

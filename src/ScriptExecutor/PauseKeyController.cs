@@ -35,7 +35,7 @@ namespace ScriptExecutor
         public bool IsKeyDown(byte a)
         {
             // The high-order bit of the GetKeyState result is set while the key is down.
-            bool f=(NGetKeyState(a) & 128) == 128;
+            bool f=(NGetKeyState(a) & 0x8000) == 0x8000;
             return f;
         }
 
@@ -61,7 +61,7 @@ namespace ScriptExecutor
                     var watcher=new PauseKeyWatcher();
                     watcher.Owner=this;
                     // Lazy query, so each ToList polls all 256 virtual keys again.
-                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>((byte)(a))).Where(a=>((NGetKeyState(a) & 128) == 128));
+                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>((byte)(a))).Where(a=>((NGetKeyState(a) & 0x8000) == 0x8000));
                     watcher.PressedKeys=new List<byte>();
                     // First waits until every key of the combination is down; leaving on any key
                     // that is not yet down would fire too early.
@@ -126,7 +126,7 @@ namespace ScriptExecutor
                 // The watcher is suspended so keys pressed while recording do not toggle the
                 // script.
                 Form.pause_thr.Suspend();
-                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,n=>((byte)(n))).Where(q=>((NGetKeyState(q) & 128) == 128));
+                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,n=>((byte)(n))).Where(q=>((NGetKeyState(q) & 0x8000) == 0x8000));
                 // Waits until every key is released so the click or an earlier key is not
                 // recorded, then for the first new key press.
                 while (pressed_key.Any())

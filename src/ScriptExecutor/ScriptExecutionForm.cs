@@ -38,7 +38,7 @@ public void InitializePauseKeys()
 }    
     
  [DllImport("User32.dll")]
-public static extern byte GetKeyState(byte nVirtKey);
+public static extern short GetKeyState(byte nVirtKey);
     /// <summary>
     /// Runs the whole window life: in library mode it saves the compiled script and halts,
     /// otherwise it builds the controls, starts both threads and blocks in Application.Run until
@@ -76,7 +76,8 @@ controller.Form=this;
             controller.Output.Multiline=true;
             // Sized for 80 by 30 characters of the monospaced font, measured from the width and
             // height of one space.
-            controller.Output.Bounds=new Rectangle(10,10,PABCSystem.PABCSystem.Ceil(CreateGraphics().MeasureString(" ",controller.Output.Font).Width*80),PABCSystem.PABCSystem.Ceil(CreateGraphics().MeasureString(" ",controller.Output.Font).Height*30));
+            using (var g=CreateGraphics())
+                controller.Output.Bounds=new Rectangle(10,10,PABCSystem.PABCSystem.Ceil(g.MeasureString(" ",controller.Output.Font).Width*80),PABCSystem.PABCSystem.Ceil(g.MeasureString(" ",controller.Output.Font).Height*30));
             controller.Running=new CheckBox(); 
             Controls.Add(controller.Running);
             controller.Running.AutoSize=true;
