@@ -52,14 +52,12 @@ namespace SAC
 
         public bool MatchesScript(ScriptFile a)
         {
-            bool b=a.name.ToLower()==SearchName;
-            return b;
+            return a.name.ToLower()==SearchName;
         }
 
         public bool MatchesLib(Lib a)
         {
-            bool b=a.name.ToLower()==SearchName;
-            return b;
+            return a.name.ToLower()==SearchName;
         }
         public LibNameMatcher()
         {

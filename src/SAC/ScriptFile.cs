@@ -31,7 +31,7 @@ public static extern void FreeConsole();
             // The console is detached before the window opens, so only the script window stays
             // visible.
             FreeConsole();
-            var scr_frm=new ScriptExecutionForm(Path.Combine(path,"main.sac"),new MiscData.ExecParams());
+            new ScriptExecutionForm(Path.Combine(path,"main.sac"),new MiscData.ExecParams());
             // The window constructor returns only after its message loop ends; then the process is
             // halted.
             PABCSystem.PABCSystem.Halt();

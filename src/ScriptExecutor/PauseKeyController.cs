@@ -28,15 +28,13 @@ namespace ScriptExecutor
 
         public byte ToByte(int a)
         {
-            byte i=((byte)(a));
-            return i;
+            return (byte)a;
         }
 
         public bool IsKeyDown(byte a)
         {
             // The high-order bit of the GetKeyState result is set while the key is down.
-            bool f=(NGetKeyState(a) & 0x8000) == 0x8000;
-            return f;
+            return (NGetKeyState(a) & 0x8000) == 0x8000;
         }
 
         public void MarkRunning()

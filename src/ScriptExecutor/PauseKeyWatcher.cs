@@ -17,20 +17,16 @@ namespace ScriptExecutor
         { }
 
         public bool IsPressed(byte a)
-        { bool b=PressedKeys.Contains(a);
-            return b; }
+        { return PressedKeys.Contains(a); }
 
         public bool IsNotPressed(byte a)
-        { bool b=!PressedKeys.Contains(a);
-            return b; }
+        { return !PressedKeys.Contains(a); }
 
         public bool IsHeldDown(byte a)
-        { bool b=PressedKeys.Contains(a);
-            return b; }
+        { return PressedKeys.Contains(a); }
 
         public bool IsReleased(byte a)
-        { bool b=!PressedKeys.Contains(a);
-            return b; }
+        { return !PressedKeys.Contains(a); }
         public PauseKeyWatcher()
         {
             InitializeWatcher();

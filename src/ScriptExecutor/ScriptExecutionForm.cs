@@ -172,8 +172,7 @@ protected internal void OnClosing(object s,System.ComponentModel.CancelEventArgs
 
 protected internal bool IsNotLib(string a)
 {
-  bool b=a.ToLower()!="lib";
-  return b;
+  return a.ToLower()!="lib";
 }
 }
 }
