@@ -151,14 +151,14 @@ namespace SAC
             while (true)
             {
                 var f=new LibNameMatcher();
-                f.SearchName=(PABCSystem.PABCSystem.ReadlnString(LocaleData.LocaleData.Translate("LibView|Read")).ToLower());
+                f.SearchName=PABCSystem.PABCSystem.ReadlnString(LocaleData.LocaleData.Translate("LibView|Read")).ToLower();
                 // "back" with no parent leaves choice null and falls through to the name search.
                 if (f.SearchName=="back")
                     choice=root;
                 if (choice==null)
-                    choice=(SubLibs.Where(f.MatchesLib).FirstOrDefault());
+                    choice=SubLibs.Where(f.MatchesLib).FirstOrDefault();
                 if (choice==null)
-                    choice=(Scripts.Where(f.MatchesScript).FirstOrDefault());
+                    choice=Scripts.Where(f.MatchesScript).FirstOrDefault();
                 if (choice!=null)
                     break;
                 int a=0;

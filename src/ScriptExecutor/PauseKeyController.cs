@@ -59,7 +59,7 @@ namespace ScriptExecutor
                     var watcher=new PauseKeyWatcher();
                     watcher.Owner=this;
                     // Lazy query, so each ToList polls all 256 virtual keys again.
-                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>((byte)(a))).Where(a=>((NGetKeyState(a) & 0x8000) == 0x8000));
+                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(NGetKeyState(a) & 0x8000) == 0x8000);
                     watcher.PressedKeys=new List<byte>();
                     // First waits until every key of the combination is down; leaving on any key
                     // that is not yet down would fire too early.
@@ -81,7 +81,7 @@ namespace ScriptExecutor
                     {
                         Form.ScriptThread.Resume();
                         // The check box belongs to the UI thread, so it is changed through Invoke.
-                        Running.Invoke(new CheckRunningAction(() => Running.Checked=true),new object[0]);
+                        Running.Invoke(new CheckRunningAction(() => Running.Checked=true));
                     }
                     while (Form.pause_keys.Any(watcher.IsNotPressed) && active && Running.Checked)
                     {
@@ -96,7 +96,7 @@ namespace ScriptExecutor
                     if (Running.Checked)
                     {
                         Form.ScriptThread.Suspend();
-                        Running.Invoke(new UncheckRunningAction(() => Running.Checked=false),new object[0]);
+                        Running.Invoke(new UncheckRunningAction(() => Running.Checked=false));
                     }
                 }
                 catch (Exception e)
@@ -124,7 +124,7 @@ namespace ScriptExecutor
                 // The watcher is suspended so keys pressed while recording do not toggle the
                 // script.
                 Form.pause_thr.Suspend();
-                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,n=>((byte)(n))).Where(q=>((NGetKeyState(q) & 0x8000) == 0x8000));
+                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(NGetKeyState(a) & 0x8000) == 0x8000);
                 // Waits until every key is released so the click or an earlier key is not
                 // recorded, then for the first new key press.
                 while (pressed_key.Any())
@@ -192,7 +192,7 @@ namespace ScriptExecutor
             writer.Owner=this;
                 writer.Text=a;
             // Output arrives on the script thread, so the text is appended on the UI thread.
-            Output.Invoke(new AppendOutputAction(writer.AppendLine),new object[0]);
+            Output.Invoke(new AppendOutputAction(writer.AppendLine));
         }
 
         public void RefreshKeyList()
@@ -216,7 +216,7 @@ namespace ScriptExecutor
             // suspends itself, so the watcher sees the paused state.
             Running.Invoke(new ClearCheckAction(() => {
                     Running.Checked=false;
-                }),new object[0]);
+                }));
             Thread.CurrentThread.Suspend();      
         }
 

@@ -59,7 +59,7 @@ controller.Form=this;
             if (ep.lib_mode)
             {
                 var sfd=new SaveFileDialog();
-                sfd.Filter=(LocaleData.LocaleData.Translate("PreCompFileFilter"));
+                sfd.Filter=LocaleData.LocaleData.Translate("PreCompFileFilter");
                 if (sfd.ShowDialog()==DialogResult.OK)
                    ScriptInstance.SaveLib(sfd.FileName);
                 // Library mode only saves the compiled file; Halt ends the process so no window is
@@ -81,7 +81,7 @@ controller.Form=this;
             controller.Running=new CheckBox(); 
             Controls.Add(controller.Running);
             controller.Running.AutoSize=true;
-            controller.Running.Text=(LocaleData.LocaleData.Translate("Running"));
+            controller.Running.Text=LocaleData.LocaleData.Translate("Running");
             controller.Running.Checked=false;
             controller.Running.Top=10;
             controller.Running.Left=controller.Output.Right+10;
@@ -89,7 +89,7 @@ controller.Form=this;
             Controls.Add(controller.SetKey);
                
             controller.SetKey.AutoSize=true;
-            controller.SetKey.Text=(LocaleData.LocaleData.Translate("SetKey"));
+            controller.SetKey.Text=LocaleData.LocaleData.Translate("SetKey");
             controller.SetKey.Top=10;
             controller.SetKey.Left=controller.Running.Right+10;
             // Centres the check box vertically against the button, which is usually taller.
@@ -125,7 +125,7 @@ controller.Form=this;
             // C:\x\lib\a\main.sac becomes "SAC: lib\a\main.sac" (with the platform's separator);
             // other paths show only the file name.
             if (Text.ToLower().Contains(Path.DirectorySeparatorChar+"lib"+Path.DirectorySeparatorChar))
-                Text="SAC: "+string.Join(Path.DirectorySeparatorChar.ToString(),Text.Split(Path.DirectorySeparatorChar).SkipWhile(a=>a.ToLower()!=("lib")));
+                Text="SAC: "+string.Join(Path.DirectorySeparatorChar.ToString(),Text.Split(Path.DirectorySeparatorChar).SkipWhile(a=>a.ToLower()!="lib"));
             else
                 Text="SAC: "+Text.Split(Path.DirectorySeparatorChar).Last();
             pause_thr=new Thread(controller.RunPauseWatcher);
