@@ -33,7 +33,7 @@ public void InitializePauseKeys()
     // Starts the combination as a single key; the list built from it is the one the watcher thread
     // and the key-setting dialog share.
     Array.Resize(ref DefaultPauseKeys,1);
-    DefaultPauseKeys[0] = 192;
+    DefaultPauseKeys[0] = (byte)Keys.Oemtilde;
     pause_keys=PABCSystem.PABCSystem.Lst<byte>(DefaultPauseKeys);
 }    
     
