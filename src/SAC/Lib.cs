@@ -198,7 +198,10 @@ namespace SAC
         internal Lib([Optional, DefaultParameterValue("lib")] string dir, Lib root)
         {
             InitializeLists();
-			path = dir;            name = (Path.GetFileName(dir));            this.root = root;            foreach (string s in Directory.EnumerateDirectories(dir))
+            path = dir;
+            name = Path.GetFileName(dir);
+            this.root = root;
+            foreach (string s in Directory.EnumerateDirectories(dir))
                 if (File.Exists(Path.Combine(s,"main.sac")))
                     Scripts.Add(new ScriptFile(s));
                 else

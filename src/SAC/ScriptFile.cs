@@ -42,7 +42,8 @@ public static extern void FreeConsole();
         /// <param name="fname">Полное имя исходного файла</param>
         internal ScriptFile(string fname)
         {
-            InitializeNames();var fi=new FileInfo(fname);
+            InitializeNames();
+            var fi=new FileInfo(fname);
             path = fi.FullName;
             name = fi.Name;
         }
