@@ -108,7 +108,7 @@ namespace SAC
             // Counts header rows: the current name, the parent name if any, and the ruler line.
             up.LineIndex=root!=null ? 3 : 2;
 
-            bool b1=true;
+            bool menu_empty=true;
 
             if (SubLibs.Count>0)
             {
@@ -118,31 +118,31 @@ namespace SAC
                 // Adds the heading row and one row per sub-library; LineIndex ends up as the row
                 // just below the menu.
                 up.LineIndex+=1+SubLibs.Count;
-                b1=false;
+                menu_empty=false;
             }
 
             if (Scripts.Count>0)
             {
-                if (!b1)
+                if (!menu_empty)
                     PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.aup('-',Program.WW));
                 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|Scripts"));
                 for (int i=0;i<=Scripts.Count-1;i++)
                     PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|LibElement"),i+SubLibs.Count,Scripts[i].name);
                 // Extra row for the separator when sub-libraries were printed first.
-                up.LineIndex+=Scripts.Count+(!b1 ? 2 : 1);
-                b1=false;
+                up.LineIndex+=Scripts.Count+(!menu_empty ? 2 : 1);
+                menu_empty=false;
             }
 
             if (root!=null)
             {
-                if (!b1)
+                if (!menu_empty)
                     PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.aup('-',Program.WW));
                 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|LibBack"));
-                up.LineIndex+=(!b1 ? 2 : 1);
-                b1=false;
+                up.LineIndex+=(!menu_empty ? 2 : 1);
+                menu_empty=false;
             }
 
-            if (!b1)
+            if (!menu_empty)
             {
                 PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.aup('=',Program.WW));
                 up.LineIndex+=1;

@@ -107,7 +107,7 @@ namespace ScriptExecutor
                 }
         }
 
-        public void SetKeyClick(object a,EventArgs b)
+        public void SetKeyClick(object sender,EventArgs e)
         {
             // Runs on a separate thread so the polling loops do not block the UI thread.
             var setKeyThread=new Thread((ThreadStart)delegate {
@@ -159,7 +159,7 @@ namespace ScriptExecutor
         /// The check box is clicked before the script thread is changed, so Checked already shows
         /// the new state.
         /// </summary>
-        public void RunningClick(object a,EventArgs b)
+        public void RunningClick(object sender,EventArgs e)
         {
             if (Running.Enabled)
                 if (Running.Checked)
