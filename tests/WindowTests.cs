@@ -43,8 +43,8 @@ public class WindowTests : IDisposable
             f.Controls.AddRange(new Control[] { c.Output,c.Running,c.SetKey,c.KeyList });
             c.Running.Click+=c.RunningClick;
             c.SetKey.Click+=c.SetKeyClick;
-            c.NGetKeyState=k => held[k];
-            c.n_pause_keys=f.pause_keys;
+            c.GetKeyState=k => held[k];
+            c.pause_keys=f.pause_keys;
             c.UpdateKeyList=c.RefreshKeyList;
             f.ScriptInstance=new Script(file,new ExecParams());
             f.ScriptInstance.otp+=c.AppendOutput;
@@ -132,10 +132,10 @@ public class WindowTests : IDisposable
         Until(() => !c.SetKey.Enabled);
         Thread.Sleep(200);
         held[17]=held[81]=short.MinValue;
-        Until(() => c.n_pause_keys.Count==2);
+        Until(() => c.pause_keys.Count==2);
         held[17]=held[81]=0;
         Until(() => c.SetKey.Enabled);
-        Assert.Equal(new byte[] { 17,81 },c.n_pause_keys);
+        Assert.Equal(new byte[] { 17,81 },c.pause_keys);
         Assert.Equal(new[] { "17 : ControlKey","81 : Q","" },c.KeyList.Text.Split('\n'));
         Assert.Equal(3*13+5,c.KeyList.Height);
         Press(192);

@@ -19,8 +19,8 @@ namespace ScriptExecutor
         public CheckBox Running;
         public Button SetKey;
         public RichTextBox KeyList;
-        public KeyStateGetter NGetKeyState;
-        public List<byte> n_pause_keys;
+        public KeyStateGetter GetKeyState;
+        public List<byte> pause_keys;
         public KeyListRefresher UpdateKeyList;
 
         public void InitializeFields()
@@ -34,7 +34,7 @@ namespace ScriptExecutor
         public bool IsKeyDown(byte a)
         {
             // The high-order bit of the GetKeyState result is set while the key is down.
-            return (NGetKeyState(a) & 0x8000) == 0x8000;
+            return (GetKeyState(a) & 0x8000) == 0x8000;
         }
 
         public void MarkRunning()
@@ -59,7 +59,7 @@ namespace ScriptExecutor
                     var watcher=new PauseKeyWatcher();
                     watcher.Owner=this;
                     // Lazy query, so each ToList polls all 256 virtual keys again.
-                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(NGetKeyState(a) & 0x8000) == 0x8000);
+                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(GetKeyState(a) & 0x8000) == 0x8000);
                     watcher.PressedKeys=new List<byte>();
                     // First waits until every key of the combination is down; leaving on any key
                     // that is not yet down would fire too early.
@@ -112,7 +112,7 @@ namespace ScriptExecutor
             // Runs on a separate thread so the polling loops do not block the UI thread.
             var setKeyThread=new Thread((ThreadStart)delegate {
             if (SetKey.Enabled)
-            lock ( n_pause_keys)
+            lock ( pause_keys)
             {
                 // The controls belong to the UI thread, so they are changed there.
                 SetKey.Invoke((MethodInvoker)delegate {
@@ -124,7 +124,7 @@ namespace ScriptExecutor
                 // The watcher is suspended so keys pressed while recording do not toggle the
                 // script.
                 Form.pause_thr.Suspend();
-                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(NGetKeyState(a) & 0x8000) == 0x8000);
+                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(GetKeyState(a) & 0x8000) == 0x8000);
                 // Waits until every key is released so the click or an earlier key is not
                 // recorded, then for the first new key press.
                 while (pressed_key.Any())
@@ -138,8 +138,8 @@ namespace ScriptExecutor
                 while (pressed.Any())
                 {
                     keys.UnionWith(pressed);
-                    n_pause_keys.Clear();
-                    n_pause_keys.AddRange(PABCSystem_implementation______.PABCSystem_implementation______.Sorted(keys));
+                    pause_keys.Clear();
+                    pause_keys.AddRange(PABCSystem_implementation______.PABCSystem_implementation______.Sorted(keys));
                     // The list is a control of the UI thread, so it is refreshed there.
                     KeyList.Invoke(UpdateKeyList);
                     PABCSystem.PABCSystem.Sleep(10);
@@ -199,7 +199,7 @@ namespace ScriptExecutor
         {
             StringBuilder sb=new StringBuilder();
             int line=1;
-            foreach (byte key in n_pause_keys)
+            foreach (byte key in pause_keys)
             {
                 sb.AppendLine(String.Format("{0} : {1}",key,KCDData.KCDData.GetKeyName(key))); 
                 line++;

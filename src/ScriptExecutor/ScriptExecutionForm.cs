@@ -105,8 +105,8 @@ controller.Form=this;
             controller.Running.Click+=controller.RunningClick;
             // Key state is read through a delegate so the controller polls keys through this
             // window's GetKeyState import.
-            controller.NGetKeyState = new KeyStateGetter(GetKeyState);
-            controller.n_pause_keys = pause_keys;
+            controller.GetKeyState = new KeyStateGetter(GetKeyState);
+            controller.pause_keys = pause_keys;
             controller.UpdateKeyList = new KeyListRefresher(controller.RefreshKeyList);
             // Fills the key list once so the default combination shows before the user changes it.
             controller.UpdateKeyList.Invoke();
