@@ -112,7 +112,7 @@ namespace ScriptExecutor
             // Runs on a separate thread so the polling loops do not block the UI thread.
             var setKeyThread=new Thread((ThreadStart)delegate {
             if (SetKey.Enabled)
-            lock ( pause_keys)
+            lock (pause_keys)
             {
                 // The controls belong to the UI thread, so they are changed there.
                 SetKey.Invoke((MethodInvoker)delegate {
