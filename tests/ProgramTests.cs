@@ -27,8 +27,16 @@ public class ProgramTests
 
     static void XDoTool(string args)
     {
-        var p=Start("xdotool",args,".");
-        Assert.True(p.WaitForExit(20000));
+        var sw=Stopwatch.StartNew();
+        Process p;
+        // A search fails (BadWindow) when a window closes while it is read, so a failed call is
+        // made again.
+        do
+        {
+            p=Start("xdotool",args,".");
+            Assert.True(p.WaitForExit(20000));
+        }
+        while (p.ExitCode!=0 && sw.ElapsedMilliseconds<20000);
         Assert.Equal(0,p.ExitCode);
     }
 
