@@ -59,7 +59,7 @@ namespace ScriptExecutor
                     var watcher=new PauseKeyWatcher();
                     watcher.Owner=this;
                     // Lazy query, so each ToList polls all 256 virtual keys again.
-                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(GetKeyState(a) & 0x8000) == 0x8000);
+                    var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,ToByte).Where(IsKeyDown);
                     watcher.PressedKeys=new List<byte>();
                     // First waits until every key of the combination is down; leaving on any key
                     // that is not yet down would fire too early.
@@ -124,7 +124,7 @@ namespace ScriptExecutor
                 // The watcher is suspended so keys pressed while recording do not toggle the
                 // script.
                 Form.pause_thr.Suspend();
-                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,a=>(byte)a).Where(a=>(GetKeyState(a) & 0x8000) == 0x8000);
+                var pressed_key=PABCSystem.PABCSystem.SeqGen<byte>(256,ToByte).Where(IsKeyDown);
                 // Waits until every key is released so the click or an earlier key is not
                 // recorded, then for the first new key press.
                 while (pressed_key.Any())
